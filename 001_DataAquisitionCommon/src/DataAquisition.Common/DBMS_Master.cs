@@ -1,0 +1,7 @@
+namespace DataAquisition.Common
+{
+    public enum DBMSType
+    {
+        SQLServer, Oracle, MySQL
+    }
+}

@@ -1,0 +1,7 @@
+namespace DataAquisition.Common
+{
+    public enum StockDataSaveOption
+    {
+        Database, FileSystem 
+    }
+}

@@ -1,0 +1,6 @@
+namespace Managers
+{
+    public class Sector : MetaDataClass
+    {
+    }
+}

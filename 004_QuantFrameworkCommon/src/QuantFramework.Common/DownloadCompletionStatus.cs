@@ -1,0 +1,10 @@
+namespace QuantFramework.Common
+{
+	public enum DownloadCompletionStatus
+	{
+		Success,
+		NoData,
+		Unknown,
+		Skipped
+	}
+}

@@ -1,0 +1,10 @@
+namespace QuantFramework.Common
+{
+	public enum TimeSeriesFrequency
+	{
+		Realtime,
+		Minute,
+		Daily,
+		Weekly
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ToyChart
+{
+    public class Portfolio
+    {
+        public String PortfolioName { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ToyChart
+{
+    public class trvIndex
+    {
+        public String IndexName { get; set; }
+    }
+}

@@ -1,5 +1,4 @@
 using System.Data.SqlClient;
-using DataAquisition.Common.Logging;
 using DataAquisition.Common.Utilities;
 using DataAquisition.Common;
 using Managers;

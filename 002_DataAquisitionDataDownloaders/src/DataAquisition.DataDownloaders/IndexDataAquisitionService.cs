@@ -1,11 +1,11 @@
 using DataAquisition.Common;
-using DataAquisition.Common.Logging;
 using DataAquisition.Common.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Managers;
 using QuantFramework.Common;
+using Index = Managers.Index;
 namespace DataAquisition.DataDownloaders
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using DataAquisition.Common.Logging;
 using DataAquisition.Common.Utilities;
 using System;
 using System.ComponentModel;

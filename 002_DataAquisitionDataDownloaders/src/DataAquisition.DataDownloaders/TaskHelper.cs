@@ -1,4 +1,3 @@
-using DataAquisition.Common.Logging;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using QuantFramework.Common;
 using System;
 using System.ComponentModel;
 using Managers;
-using DataAquisition.Common.Logging;
 using DataAquisition.Common;
 
 namespace DataAquisition.DataDownloaders

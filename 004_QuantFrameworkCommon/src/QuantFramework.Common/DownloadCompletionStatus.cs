@@ -5,6 +5,10 @@ namespace QuantFramework.Common
 		Success,
 		NoData,
 		Unknown,
-		Skipped
+		Skipped,
+		Started,
+		Cancelled,
+		Fail,
+		Missing
 	}
 }

@@ -6,6 +6,7 @@ using DataAquisition.Common;
 using DataAquisition.Common.Utilities;
 using Managers;
 using QuantFramework.Common;
+using Index = Managers.Index;
 
 namespace DataAquisition.DataDownloaders {
     public abstract class SymbolDataAquisitionServiceBase : DataAquisitionServiceBase {

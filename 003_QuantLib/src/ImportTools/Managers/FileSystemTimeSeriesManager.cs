@@ -39,13 +39,13 @@ namespace Managers
             }
             _metaDataFolder = metaDataFolder;
 
-            _IndexCompanyMappingFile = _metaDataFolder + "\\" + IndexCompanyMapping;
+            _IndexCompanyMappingFile = Path.Combine(_metaDataFolder, IndexCompanyMapping);
             if (!File.Exists(_IndexCompanyMappingFile))
             {
                 throw new FileNotFoundException(_IndexCompanyMappingFile);
             }
 
-            _SectorIndustryCompanyMappingFile = _metaDataFolder + "\\" + SectorIndustryCompanyMapping;
+            _SectorIndustryCompanyMappingFile = Path.Combine(_metaDataFolder, SectorIndustryCompanyMapping);
             if (!File.Exists(_SectorIndustryCompanyMappingFile))
             {
                 throw new FileNotFoundException(_SectorIndustryCompanyMappingFile);
@@ -56,12 +56,12 @@ namespace Managers
 
         public string GetSymbolFile(string symbol)
         {
-            string defaultFileName = string.Format("{0}\\{1}\\{2}\\{2}_HistoricalData.csv", _dataFolder, _UncategorizedSymbolsFolder, symbol);
+            string defaultFileName = Path.Combine(_dataFolder, _UncategorizedSymbolsFolder, symbol, symbol + "_HistoricalData.csv");
             try
             {
                 if (symbol.StartsWith("^"))
                 {
-                    string IndicesFile = string.Format("{0}\\{1}\\{2}\\{2}_HistoricalData.csv", _dataFolder, indicesFolderName, symbol);
+                    string IndicesFile = Path.Combine(_dataFolder, indicesFolderName, symbol, symbol + "_HistoricalData.csv");
 
                     if (!File.Exists(IndicesFile))
                     {
@@ -105,7 +105,7 @@ namespace Managers
                     SectorIndustryCompanyMapping sic = GetSectorIndustryCompanyMappingLookupBySymbol()[symbol];
                     if (sic != null)
                     {
-                        return string.Format("{0}\\{1}\\{2}\\{3}\\{3}_HistoricalData.csv", _dataFolder, sic.Sector, sic.Industry, symbol);
+                        return Path.Combine(_dataFolder, sic.Sector, sic.Industry, symbol, symbol + "_HistoricalData.csv");
                     }
                     else
                     {
@@ -153,7 +153,7 @@ namespace Managers
 
         private string GetIndexHistoricalFile(string indexName)
         {
-            return string.Format("{0}\\{1}\\{2}\\{2}_HistoricalData.csv", _dataFolder, indicesFolderName, indexName);
+            return Path.Combine(_dataFolder, indicesFolderName, indexName, indexName + "_HistoricalData.csv");
         }
 
         private void ValidateSymbols(List<Symbol> symbols)

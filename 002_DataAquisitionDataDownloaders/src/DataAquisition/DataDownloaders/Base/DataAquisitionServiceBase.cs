@@ -5,7 +5,6 @@ using System.Linq;
 using QuantFramework.Common;
 using System.ComponentModel;
 using System.Threading;
-using Common;
 using Managers;
 
 namespace DataAquisition.DataDownloaders

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Managers;
 using QuantFramework.Common;
 using System.IO;
-using Common;
+using Index = Managers.Index;
 
 namespace DataAquisition.DataDownloaders
 {

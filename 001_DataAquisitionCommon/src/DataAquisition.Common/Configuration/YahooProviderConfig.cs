@@ -27,7 +27,8 @@ namespace DataAquisition.Common.Configuration
                 {
                     if (instance == null)
                     {
-                        string folder = Path.GetDirectoryName(typeof(YahooProviderConfig).Assembly.Location);
+                        // CodeBase is where the assembly was loaded from, also when a host runs a shadow copy of it
+                        string folder = Path.GetDirectoryName(new Uri(typeof(YahooProviderConfig).Assembly.CodeBase).LocalPath);
                         instance = new YahooProviderConfig(Path.Combine(folder, ConfigFileName));
                     }
                     return instance;

@@ -58,7 +58,10 @@ namespace YahooStandIn
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(o => serve(client));
+                // a thread of its own: the callers may hold every thread of the pool while they wait for answers
+                Thread worker = new Thread(() => serve(client));
+                worker.IsBackground = true;
+                worker.Start();
             }
         }
 

@@ -163,6 +163,50 @@ namespace DataAquisition.DataDownloaders {
                                 getHistoricalDataFileName(stockSymbolName));
         }
 
+        public static string GetStockCompanyFilePathName(string stockFolder, string symbolName) {
+            return Path.Combine(stockFolder, getStockCompanyFileName(symbolName));
+        }
+
+        public static string GetSymbolFundamentalDataFilePathName(string stockFolder, string symbolName) {
+            return Path.Combine(stockFolder, getSymbolFundamentalDataFileName(symbolName));
+        }
+
+        public static string GetSymbolStockRatingDataFilePathName(string stockFolder, string symbolName) {
+            return Path.Combine(stockFolder, getSymbolStockRatingDataFileName(symbolName));
+        }
+
+        public static string GetDividendDataFilePathName(string stockFolder, string symbolName) {
+            return Path.Combine(stockFolder, getDividendDataFileName(symbolName));
+        }
+
+        public static string GetRealTimeDataFilePathName(string stockFolder, string symbolName) {
+            return Path.Combine(stockFolder, getRealTimeDataFileName(symbolName));
+        }
+
+        public string GetIndexValueFilePathName(string indexSymbol) {
+            return Path.Combine(GetIndexSymbolFolder(indexSymbol), getIndexValueFileName(indexSymbol));
+        }
+
+        public string GetIndexMembershipFilePathName(string indexSymbol) {
+            return Path.Combine(GetIndexSymbolFolder(indexSymbol), getIndexMembershipFileName(indexSymbol));
+        }
+
+        public string SectorValueFilePathName {
+            get { return Path.Combine(MetadataFolderName, sectorValueFileName); }
+        }
+
+        public string IndustryValueFilePathName {
+            get { return Path.Combine(MetadataFolderName, IndustryValueFileName); }
+        }
+
+        public string IndexSymbolFilePathName {
+            get { return Path.Combine(MetadataFolderName, indexSymbolFileName); }
+        }
+
+        public string StockSymbolChangeHistoryFilePathName {
+            get { return Path.Combine(MetadataFolderName, stockSymbolChangeHistoryFileName); }
+        }
+
         public string GetIndexSymbolFolder(string indexSymbol) {
             var directory = combineInsideFolder(this.IndicesFolderName, indexSymbol);
             return MakeSureFolderExist(directory);

@@ -758,6 +758,7 @@ namespace ToyChart
                 stockDataDownloader.XmlLogger = logger;
 
                 metaDataDownloader = new MetaDataAquisitionService(this.yahoodownloader, this.datapersistence);
+                metaDataDownloader.XmlLogger = logger;
 
                 watchListDataExportFolder = Path.Combine(Environment.ExpandEnvironmentVariables(ToyChart.Properties.Settings.Default.OutputPath), "WatchLists");
 

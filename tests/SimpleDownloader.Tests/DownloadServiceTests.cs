@@ -44,9 +44,12 @@ namespace SimpleDownloader.Tests
             DataAccessLayer = new FileSystemTimeSeriesManager(stockDataDirectory, ".", StatusDao);
             Persistence = new FileSystemDataPersistenceLayer(stockDataDirectory, DataAccessLayer);
             var yahoo = new YahooDataDownloader();
-            IndexDownloader = new IndexDataAquisitionService(yahoo, Persistence, DataAccessLayer, StatusDao) { XmlLogger = Logger };
-            StockDownloader = new StockSymbolDataAquisitionService(yahoo, Persistence, DataAccessLayer, StatusDao) { XmlLogger = Logger };
-            MetaDataDownloader = new MetaDataAquisitionService(yahoo, Persistence) { XmlLogger = Logger };
+            // winToy keeps the default of 10 pool threads; under Mono a blocking HttpWebRequest needs pool threads
+            // of its own to complete, so 10 can starve, and the tests take the most the services allow
+            int threads = DataAquisitionServiceBase.MaximuNumberOfThreads;
+            IndexDownloader = new IndexDataAquisitionService(yahoo, Persistence, DataAccessLayer, StatusDao, threads) { XmlLogger = Logger };
+            StockDownloader = new StockSymbolDataAquisitionService(yahoo, Persistence, DataAccessLayer, StatusDao, threads) { XmlLogger = Logger };
+            MetaDataDownloader = new MetaDataAquisitionService(yahoo, Persistence, threads) { XmlLogger = Logger };
         }
 
         public string WatchListFolder

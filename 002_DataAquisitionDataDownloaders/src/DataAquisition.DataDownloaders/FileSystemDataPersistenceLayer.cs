@@ -42,7 +42,11 @@ namespace DataAquisition.DataDownloaders
         {
             Sector sector;
             Industry industry;
-            timeSeriesManager.GetSectorIndustryForSymbol(symbol, out sector, out industry);
+            // the time series manager fills its lookup on first use and is not safe for the services' worker threads
+            lock (fileLock)
+            {
+                timeSeriesManager.GetSectorIndustryForSymbol(symbol, out sector, out industry);
+            }
             return folders.GetStockSymbolFolder(sector == null ? null : sector.Name, industry == null ? null : industry.Name, symbol);
         }
 

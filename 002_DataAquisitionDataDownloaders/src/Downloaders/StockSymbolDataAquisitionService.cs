@@ -477,7 +477,10 @@ namespace DataAquisition.DataDownloaders
         }
         public void AddOneWorkItemToThreadPool(int workItemNumber)
         {
-            workItemCount = workItemNumber + workItemCount;
+            lock (this)
+            {
+                workItemCount = workItemNumber + workItemCount;
+            }
         }
         public void WaitForAllWorkItemCompleted()
         {

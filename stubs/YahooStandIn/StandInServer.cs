@@ -75,6 +75,7 @@ namespace YahooStandIn
                     string[] requestLine = readLine(stream).Split(' ');
                     string host = null;
                     int contentLength = 0;
+                    bool expectContinue = false;
                     string header;
                     while ((header = readLine(stream)).Length > 0)
                     {
@@ -85,6 +86,13 @@ namespace YahooStandIn
                             host = value;
                         else if (name.Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
                             contentLength = int.Parse(value);
+                        else if (name.Equals("Expect", StringComparison.OrdinalIgnoreCase) && value.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+                            expectContinue = true;
+                    }
+                    if (expectContinue)
+                    {
+                        byte[] continueLine = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+                        stream.Write(continueLine, 0, continueLine.Length);
                     }
                     byte[] body = new byte[contentLength];
                     for (int read = 0; read < contentLength; )

@@ -1,4 +1,4 @@
-// Stand-in for Yahoo Finance, www.nasdaq.com and www.quotes-host.example: every answer is computed from the
+// Stand-in for Yahoo Finance, www.nasdaq.com and www.quotes-host.example (and the router to the update service stand-in): every answer is computed from the
 // csv files of the data folder and from the request (symbols, date ranges, format variables, pages).
 using System;
 using System.Collections.Generic;
@@ -91,6 +91,8 @@ namespace YahooStandIn
                     break;
                 case "www.quotes-host.example":
                     return quotesHostFile(path);
+                case "updates.example":
+                    return UpdateService.Answer(path, body);
             }
             return SiteAnswer.NotFound();
         }

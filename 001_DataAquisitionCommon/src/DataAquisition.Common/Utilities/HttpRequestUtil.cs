@@ -17,7 +17,6 @@ namespace DataAquisition.Common.Utilities
         public static string GetWebPageSource(string url)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            request.Proxy = WebRequest.DefaultWebProxy;
             using (WebResponse response = request.GetResponse())
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
             {

@@ -179,10 +179,19 @@ namespace YahooStandIn
             public string Line;
         }
 
-        private List<DailyBar> barsOf(string symbol)
+        /// <summary>
+        /// The bars file of a symbol, or null when the data has none.
+        /// </summary>
+        private string barsFile(string symbol)
         {
             string file = Path.Combine(dataFolder, "bars", symbol + ".csv");
-            if (Path.GetFileName(symbol) != symbol || !File.Exists(file))
+            return Path.GetFileName(symbol) == symbol && File.Exists(file) ? file : null;
+        }
+
+        private List<DailyBar> barsOf(string symbol)
+        {
+            string file = barsFile(symbol);
+            if (file == null)
                 return null;
             return File.ReadAllLines(file).Skip(1).Where(l => l.Trim().Length > 0).Select(l =>
             {
@@ -244,13 +253,14 @@ namespace YahooStandIn
             StringBuilder csv = new StringBuilder();
             foreach (string symbol in symbols.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
             {
+                List<DailyBar> bars = barsOf(symbol);
                 if (format.Length == 0)
                 {
                     // no format variable: the name alone
-                    csv.Append(field(symbol, "n"));
+                    csv.Append(field(symbol, "n", bars));
                     continue;
                 }
-                csv.Append(string.Join(",", Regex.Matches(format, "[a-z][0-9]?").Cast<Match>().Select(m => field(symbol, m.Value)))).Append("\r\n");
+                csv.Append(string.Join(",", Regex.Matches(format, "[a-z][0-9]?").Cast<Match>().Select(m => field(symbol, m.Value, bars)))).Append("\r\n");
             }
             return SiteAnswer.Ok(csv.ToString(), "text/csv");
         }
@@ -276,13 +286,12 @@ namespace YahooStandIn
         }
 
         /// <summary>
-        /// The value of one Yahoo format variable for a symbol; N/A where the data has none.
+        /// The value of one Yahoo format variable for a symbol with its bars; N/A where the data has none.
         /// </summary>
-        private string field(string symbol, string tag)
+        private string field(string symbol, string tag, List<DailyBar> bars)
         {
             Dictionary<string, string> company = find(companies, "Symbol", symbol);
             Dictionary<string, string> index = find(indices, "Symbol", symbol);
-            List<DailyBar> bars = barsOf(symbol);
             DailyBar last = bars == null ? null : bars[bars.Count - 1];
             Func<string, string> column = c => company == null ? "N/A" : company[c];
 
@@ -354,10 +363,10 @@ namespace YahooStandIn
             if (!match.Success)
                 return SiteAnswer.NotFound();
             string name = match.Groups["name"].Value.ToUpperInvariant();
-            string symbol = barsOf(name) != null ? name : "^" + name;
-            if (barsOf(symbol) == null)
+            string file = barsFile(name) ?? barsFile("^" + name);
+            if (file == null)
                 return SiteAnswer.NotFound();
-            return SiteAnswer.Ok(File.ReadAllText(Path.Combine(dataFolder, "bars", symbol + ".csv")), "text/csv");
+            return SiteAnswer.Ok(File.ReadAllText(file), "text/csv");
         }
 
         #endregion

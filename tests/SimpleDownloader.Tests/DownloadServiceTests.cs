@@ -76,6 +76,17 @@ namespace SimpleDownloader.Tests
             return outcome;
         }
 
+        /// <summary>
+        /// The progress reports posted so far, once the given number has arrived or a time limit passed:
+        /// the services post them to the thread pool apart from the final callback, which may come first.
+        /// </summary>
+        public List<DataAqusitionProgressChangeEventArgs> ProgressOf(int expectedCount)
+        {
+            SpinWait.SpinUntil(() => { lock (Progress) return Progress.Count >= expectedCount; }, TimeSpan.FromSeconds(10));
+            lock (Progress)
+                return Progress.ToList();
+        }
+
         public DownloadStatus StoredStatus(string symbol)
         {
             return new DownloadStatusData(FolderStructureMapper.Instance.DownloadStatusFolderFileName).Get(symbol);
@@ -113,7 +124,7 @@ namespace SimpleDownloader.Tests
                 string outcome = program.Run((p, s, f, c) => program.StockDownloader.AquireWatchListDataAsync(watchLists, program.WatchListFolder, true, true, p, s, f, c));
 
                 Assert.StartsWith("success", outcome);
-                Assert.Equal(new[] { "AAPL", "^DJI" }, program.Progress.Select(p => p.SymbolDownloadStatus.Symbol).OrderBy(s => s, StringComparer.Ordinal));
+                Assert.Equal(new[] { "AAPL", "^DJI" }, program.ProgressOf(2).Select(p => p.SymbolDownloadStatus.Symbol).OrderBy(s => s, StringComparer.Ordinal));
                 Assert.Equal(dataDays("AAPL"), storedDays(program, "AAPL"));
                 Assert.Equal(dataDays("^DJI"), storedDays(program, "^DJI"));
                 Assert.True(File.Exists(Path.Combine(program.Folder.Path, "AllStocks", "Technology", "Personal Computers", "AAPL", "AAPL_Dividend.csv")));
@@ -159,7 +170,7 @@ namespace SimpleDownloader.Tests
                 Assert.Equal(dataDays("^IXIC"), storedDays(program, "^IXIC"));
                 Assert.Equal(dataDays("JPM"), storedDays(program, "JPM"));
                 Assert.True(program.DataAccessLayer.GetIndices().All(i => i.HasHistoricalData));
-                Assert.Equal(5, program.Progress.Count);
+                Assert.Equal(5, program.ProgressOf(5).Count);
             }
         }
 
@@ -225,7 +236,7 @@ namespace SimpleDownloader.Tests
                 Assert.StartsWith("success", program.Run((p, s, f, c) => program.StockDownloader.AquireSymbolDataAsync(new[] { "AAPL", "ABCD.OB", "ZZZZ" }, true, true, p, s, f, c)));
 
                 Assert.Null(program.DataAccessLayer.GetTimeSeries(DateTime.MinValue, DateTime.MaxValue, TimeSeriesFrequency.Daily, "AAPL"));
-                Assert.Contains(program.Progress, p => p.SymbolDownloadStatus.Symbol == "ABCD.OB" && p.Message.Contains("skipped"));
+                Assert.Contains(program.ProgressOf(2), p => p.SymbolDownloadStatus.Symbol == "ABCD.OB" && p.Message.Contains("skipped"));
                 Assert.Null(program.StoredStatus("ABCD.OB"));
                 Assert.Equal(DownloadCompletionStatus.NoData, program.StoredStatus("ZZZZ").LastQuoteDownloadStatus);
                 Assert.Throws<ArgumentException>(() => program.StockDownloader.AquireSymbolDataAsync(new[] { "AAPL" }, false, false, null, null, null, null));

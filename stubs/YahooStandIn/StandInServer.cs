@@ -73,6 +73,8 @@ namespace YahooStandIn
                 {
                     NetworkStream stream = client.GetStream();
                     string[] requestLine = readLine(stream).Split(' ');
+                    if (requestLine.Length < 2)
+                        return; // the client left before its request
                     string host = null;
                     int contentLength = 0;
                     bool expectContinue = false;
@@ -103,7 +105,7 @@ namespace YahooStandIn
                     SiteAnswer answer = site.Answer(url, Encoding.UTF8.GetString(body));
 
                     byte[] content = Encoding.UTF8.GetBytes(answer.Text);
-                    string head = string.Format("HTTP/1.1 {0} {1}\r\nContent-Type: {2}\r\nContent-Length: {3}\r\nConnection: close\r\n\r\n",
+                    string head = string.Format("HTTP/1.1 {0} {1}\r\nContent-Type: {2}\r\nContent-Length: {3}\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n",
                         answer.Status, answer.Status == 200 ? "OK" : "Not Found", answer.ContentType, content.Length);
                     byte[] headBytes = Encoding.ASCII.GetBytes(head);
                     stream.Write(headBytes, 0, headBytes.Length);

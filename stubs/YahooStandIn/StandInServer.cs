@@ -97,8 +97,11 @@ namespace YahooStandIn
                         stream.Write(continueLine, 0, continueLine.Length);
                     }
                     byte[] body = new byte[contentLength];
-                    for (int read = 0; read < contentLength; )
-                        read += stream.Read(body, read, contentLength - read);
+                    for (int read = 0, got; read < contentLength; read += got)
+                    {
+                        if ((got = stream.Read(body, read, contentLength - read)) == 0)
+                            return; // the client left before its body
+                    }
 
                     string target = requestLine[1];
                     Uri url = target.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ? new Uri(target) : new Uri("http://" + host + target);

@@ -193,18 +193,20 @@ namespace YahooStandIn
             string file = barsFile(symbol);
             if (file == null)
                 return null;
+            // a field "N/A" in the data is served as it stands, as Yahoo serves a day it has no value for
+            Func<string, double> value = v => v == "N/A" ? double.NaN : double.Parse(v, invariant);
             return File.ReadAllLines(file).Skip(1).Where(l => l.Trim().Length > 0).Select(l =>
             {
                 string[] f = l.Split(',');
                 return new DailyBar
                 {
                     Date = DateTime.ParseExact(f[0], "yyyy-MM-dd", invariant),
-                    Open = double.Parse(f[1], invariant),
-                    High = double.Parse(f[2], invariant),
-                    Low = double.Parse(f[3], invariant),
-                    Close = double.Parse(f[4], invariant),
-                    Volume = long.Parse(f[5], invariant),
-                    AdjClose = double.Parse(f[6], invariant),
+                    Open = value(f[1]),
+                    High = value(f[2]),
+                    Low = value(f[3]),
+                    Close = value(f[4]),
+                    Volume = (long)value(f[5]),
+                    AdjClose = value(f[6]),
                     Line = l
                 };
             }).OrderBy(b => b.Date).ToList();

@@ -227,7 +227,7 @@ namespace SimpleDownloader.Tests
         }
 
         [Fact]
-        public void SkipsWhatNeedsNoDownloadAndMarksUnknownSymbolsNoData()
+        public void SkipsWhatNeedsNoDownloadAndMarksFailedDownloads()
         {
             using (var program = new Program())
             {
@@ -238,7 +238,7 @@ namespace SimpleDownloader.Tests
                 Assert.Null(program.DataAccessLayer.GetTimeSeries(DateTime.MinValue, DateTime.MaxValue, TimeSeriesFrequency.Daily, "AAPL"));
                 Assert.Contains(program.ProgressOf(2), p => p.SymbolDownloadStatus.Symbol == "ABCD.OB" && p.Message.Contains("skipped"));
                 Assert.Null(program.StoredStatus("ABCD.OB"));
-                Assert.Equal(DownloadCompletionStatus.NoData, program.StoredStatus("ZZZZ").LastQuoteDownloadStatus);
+                Assert.Equal(DownloadCompletionStatus.Fail, program.StoredStatus("ZZZZ").LastQuoteDownloadStatus);
                 Assert.Throws<ArgumentException>(() => program.StockDownloader.AquireSymbolDataAsync(new[] { "AAPL" }, false, false, null, null, null, null));
             }
         }

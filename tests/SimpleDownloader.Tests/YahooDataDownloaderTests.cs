@@ -62,6 +62,10 @@ namespace SimpleDownloader.Tests
             }
             Assert.Equal(dataLines("^DJI").Length, downloader.GetIndexHistoricalEndOfDayQuotes("^DJI").Length);
             Assert.Throws<WebException>(() => downloader.GetStockHistoricalEndOfDayQuotes("ZZZZ"));
+            // a day without prices is left out, a day without volume kept with none
+            var gap = downloader.GetStockHistoricalEndOfDayQuotes("GAP");
+            Assert.Equal(new[] { new DateTime(2026, 12, 7), new DateTime(2026, 12, 9) }, gap.Select(b => b.Time));
+            Assert.Equal(new[] { 5120334u, 0u }, gap.Select(b => b.Volume));
 
             var dividends = downloader.GetStockDividendData("MSFT");
             Assert.Equal(new[] { new DateTime(2026, 8, 20), new DateTime(2026, 11, 19) }, dividends.Select(d => d.Date.Value));
@@ -83,6 +87,8 @@ namespace SimpleDownloader.Tests
             Assert.Equal(232.45, realTime.Ask);
             Assert.Equal(double.Parse(last[4]), realTime.Last_Trade_Price_Realtime);
             Assert.Equal(DateTime.Parse(last[0]).Date, realTime.Last_Trade_Time.Value.Date);
+            // an empty reply has none of the fields
+            Assert.Null(downloader.GetStockRealTimeData(""));
 
             Assert.Equal(2.1f, downloader.GetStockRatingData("AAPL").Rating);
             Assert.Null(downloader.GetStockRatingData("ZZZZ"));

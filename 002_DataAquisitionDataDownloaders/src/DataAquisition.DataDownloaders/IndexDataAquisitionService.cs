@@ -84,7 +84,7 @@ namespace DataAquisition.DataDownloaders
             InitTaskPercentage(taskID, 0);
             AsyncOperation asyncOperation = AsyncOperationManager.CreateOperation(taskID);
             IndexListWorkerEventHandler workerEventHandler = new IndexListWorkerEventHandler(downloadAndSaveIndexSymbolListData);
-            workerEventHandler.BeginInvoke(indexSymbols, downloadStockQuote, downloadStockDividend, asyncOperation, progressReport, success, failed, cancelled, taskID, null, null);
+            workerEventHandler.BeginInvoke(indexSymbols, downloadStockQuote, downloadStockDividend, timeSeriesManager, asyncOperation, progressReport, success, failed, cancelled, taskID, null, null);
             return taskID;
         }
 
@@ -99,7 +99,7 @@ namespace DataAquisition.DataDownloaders
         /// <param name="success">Success/Completed call back to be invoked once all persistence is completed.</param>
         /// <param name="failed">Failure call back to be invoked when any persistence fails.</param>
         /// <param name="cancelled">Cancellation call back indicating whether the data aquisition is cancelled or completed.</param>
-        private void downloadAndSaveIndexSymbolListData(string[] indexSymbols, bool downloadQuote, bool downloadDividend, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, Action<string> success, Action<Exception> failed, Action<string> cancelled, string taskID)
+        private void downloadAndSaveIndexSymbolListData(string[] indexSymbols, bool downloadQuote, bool downloadDividend, ITimeSeriesManager timeSeriesManager, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, Action<string> success, Action<Exception> failed, Action<string> cancelled, string taskID)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace DataAquisition.DataDownloaders
                 PerfTimer timer = new PerfTimer();
                 timer.Start();
 
-                int totalDownloadSize = downloadAndSaveIndices(indexSymbols, downloadQuote, downloadDividend, asyncOp, progressReport, taskID, threadWorkItemHelper);
+                int totalDownloadSize = downloadAndSaveIndices(indexSymbols, downloadQuote, downloadDividend, timeSeriesManager, asyncOp, progressReport, taskID, threadWorkItemHelper);
                      
                 InitTaskPercentage(taskID, totalDownloadSize);
                 // Wait until all the threads complete.
@@ -149,7 +149,7 @@ namespace DataAquisition.DataDownloaders
 
 
 
-        protected int downloadAndSaveIndices(string[] indexSymbols, bool downloadQuote, bool downloadDividend, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, string taskID, ThreadWorkItemHelper threadWorkItemHelper)
+        protected int downloadAndSaveIndices(string[] indexSymbols, bool downloadQuote, bool downloadDividend, ITimeSeriesManager timeSeriesManager, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, string taskID, ThreadWorkItemHelper threadWorkItemHelper)
         {
             if (indexSymbols == null || indexSymbols.Length == 0)
             {
@@ -170,7 +170,7 @@ namespace DataAquisition.DataDownloaders
 
             foreach (var indexSymbol in indexSymbols)
             {
-                var associatingSymbols = getStockSymbolsForIndex(indexSymbol);
+                var associatingSymbols = timeSeriesManager.GetSymbolNamessForIndex(indexSymbol);
                 foreach (var associatingSymbol in associatingSymbols)
                 {
                     if (taskHelper.IsTaskCanceled(taskID))
@@ -183,6 +183,6 @@ namespace DataAquisition.DataDownloaders
         }
 
 
-        delegate void IndexListWorkerEventHandler(string[] indexSymbols, bool downloadQuote, bool downloadDividend, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, Action<string> success, Action<Exception> failed, Action<string> cancelled, string taskID);
+        delegate void IndexListWorkerEventHandler(string[] indexSymbols, bool downloadQuote, bool downloadDividend, ITimeSeriesManager timeSeriesManager, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, Action<string> success, Action<Exception> failed, Action<string> cancelled, string taskID);
     }
 }

@@ -496,6 +496,10 @@ namespace DataAquisition.DataDownloaders
             }
 
             manualResetEvent.WaitOne();
+            lock (this)
+            {
+                manualResetEvent.Close();
+            }
         }
         public void RemoveWorkItemFromThreadPool(int completedWorkItemNumber)
         {

@@ -165,6 +165,8 @@ namespace DataAquisition.DataDownloaders {
             catch (Exception ex) {
                 logger.WriteException(string.Format(exceptionTemplate, symbolDownloadStatus.Symbol), "GetStockDividendData", ex);
                 postStockProgressChange(symbolDownloadStatus, percentage, "Stock dividend data downloading failed", asyncOp, progressReport);
+                symbolDownloadStatus.LastDividendDowloadStatus = DownloadCompletionStatus.Fail;
+                return;
             }
 
             if (stockDividendData != null && stockDividendData.GetLength(0) > 0) {
@@ -219,6 +221,8 @@ namespace DataAquisition.DataDownloaders {
             } catch (Exception ex) {
                 logger.WriteException(string.Format(exceptionTemplate, (symbolDownloadStatus.Symbol)), "GetStockHistoricalEndOfDayQuotes", ex);
                 postStockProgressChange(symbolDownloadStatus, percentage, "Stock bar data downloading failed", asyncOp, progressReport, ex);
+                symbolDownloadStatus.LastQuoteDownloadStatus = DownloadCompletionStatus.Fail;
+                return;
             }
 
             if (downloadedBarDatas != null && downloadedBarDatas.GetLength(0) > 0) {
@@ -353,6 +357,8 @@ namespace DataAquisition.DataDownloaders {
             } catch (Exception ex) {
                 logger.WriteException("INDEX = " + indexSymbolDownloadStatus.Symbol, "GetStockHistoricalEndOfDayQuotes", ex);
                 postIndexProgressChange(indexSymbolDownloadStatus, percentage, "Index bar data downloading failed", asyncOp, progressReport, ex);
+                indexSymbolDownloadStatus.LastQuoteDownloadStatus = DownloadCompletionStatus.Fail;
+                return;
             }
 
             if (downloadedBarDatas != null && downloadedBarDatas.GetLength(0) > 0) {

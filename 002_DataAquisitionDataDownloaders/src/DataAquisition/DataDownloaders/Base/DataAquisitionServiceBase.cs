@@ -103,7 +103,8 @@ namespace DataAquisition.DataDownloaders
                 if (value <= 0 || value > MaximuNumberOfThreads)
                     throw new ApplicationException("The specified number of threads is either less than 1 or larger than " + MaximuNumberOfThreads + ".");
 
-                numberOfThreads = value;
+                // The pool refuses a maximum below the processor count.
+                numberOfThreads = Math.Max(value, Environment.ProcessorCount);
                 ThreadPool.SetMaxThreads(numberOfThreads, defaultCompletionPortThreads);
             }
         }

@@ -346,7 +346,7 @@ namespace DataAquisition.DataDownloaders
                 {
                     string indexSymbol = tmpMatchResult[i].Groups["INDEXSYMBOL"].Value.Replace(@"?s=", "");
                     string indexName = tmpMatchResult[i].Groups["INDEXNAME"].Value;
-                    indexSymbolsAndNames.Add(indexSymbol, indexName);
+                    indexSymbolsAndNames[indexSymbol] = indexName;
                 }
             }
 
@@ -432,6 +432,11 @@ namespace DataAquisition.DataDownloaders
                 string close = recordFields[4];
                 string volume = recordFields[5];
                 string adj_close = recordFields[6];
+                // Skip a day whose date or prices are not available.
+                if (processDateTimeField(time) == null || new[] { open, close, adj_close, high, low }.Any(field => processDoubleField(field) == null))
+                {
+                    continue;
+                }
                 Bar quote = new Bar();
                 quote.Open = (double)processDoubleField(open);
                 quote.Close = (double)processDoubleField(close);
@@ -440,7 +445,7 @@ namespace DataAquisition.DataDownloaders
                 quote.Low = (double)processDoubleField(low);
                 if (!string.IsNullOrEmpty(volume))
                 {
-                    quote.Volume = (uint)processDoubleField(volume); // Because the volume of index is empty, So add a if clause to fix it.
+                    quote.Volume = (uint)(processDoubleField(volume) ?? 0); // Because the volume of index is empty, So add a if clause to fix it.
                 }
                 else
                 {
@@ -596,17 +601,23 @@ namespace DataAquisition.DataDownloaders
             DatabaseUtil csvHelper = new CSVUtil(csvFileConnectionString);
             string querySqlString = "SELECT * FROM " + Path.GetFileName(csvFilePath);
             IDataReader reader = csvHelper.ExecSQLReader(querySqlString);
-            while (reader.Read())
+            try
             {
-                string dividendDateStr = reader[0].ToString();
-                string dividendStr = reader[1].ToString();
-                StockDividendData dividendRecord = new StockDividendData(DateTime.Parse(dividendDateStr), double.Parse(dividendStr));
-                stockDividend.Insert(0, dividendRecord);
+                while (reader.Read())
+                {
+                    string dividendDateStr = reader[0].ToString();
+                    string dividendStr = reader[1].ToString();
+                    StockDividendData dividendRecord = new StockDividendData(DateTime.Parse(dividendDateStr), double.Parse(dividendStr));
+                    stockDividend.Insert(0, dividendRecord);
+                }
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
 
-            // Delete csv file.
-            File.Delete(csvFilePath);
+                // Delete csv file.
+                File.Delete(csvFilePath);
+            }
             return stockDividend.ToArray();
         }
 
@@ -638,6 +649,11 @@ namespace DataAquisition.DataDownloaders
 
             // Parse CSV page String
             string[] sr = page.Split(new string[] { ",\"" + symbol + "\"," }, StringSplitOptions.RemoveEmptyEntries);
+            if (sr.GetLength(0) != 11 || sr[9].IndexOf("-") < 1)
+            {
+                // Parsing error condition
+                return null;
+            }
             realTimeData = new StockRealTimeData();
             string lastTradeTime = sr[0].Replace("\"", "").Replace(",", " ").Trim();
             realTimeData.Last_Trade_Time = processDateTimeField(lastTradeTime);
@@ -741,6 +757,10 @@ namespace DataAquisition.DataDownloaders
                     string newSymbol = groups["NewSymbol"].Value;
                     string effectiveDate = groups["EffectiveDate"].Value;
                     DateTime? changeDate = processDateTimeField(effectiveDate);
+                    if (changeDate == null)
+                    {
+                        continue;
+                    }
                     if (changeDate < startDate)
                     {
                         isFinish = true;
@@ -889,6 +909,10 @@ namespace DataAquisition.DataDownloaders
         public override SectorOrIndustryValue GetIndustryValue(string industryName)
         {
             string sectorName = GetSectorNameForIndustry( industryName );
+            if (sectorName == null)
+            {
+                return null;
+            }
             string sectorID = KeyMapForSectors[sectorName];
             string url = YahooProviderConfig.Instance.IndustryValueURL;
             url = url.Replace("{SECTORID}", sectorID);

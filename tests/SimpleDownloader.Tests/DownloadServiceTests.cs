@@ -206,8 +206,9 @@ namespace SimpleDownloader.Tests
                 Assert.Equal(dataDays("MSFT"), storedDays(program, "MSFT"));
                 Assert.Equal(firstPart[0].Time, program.StoredStatus("MSFT").FirstDayInHistory);
 
-                // bars already stored are not written again
-                program.Persistence.PersistStockHistoricalEndOfDayQuotes("MSFT", firstPart);
+                // bars already stored are not written again, also while a reader that shares the file has it open
+                using (new FileStream(program.DataAccessLayer.GetSymbolFile("MSFT"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    program.Persistence.PersistStockHistoricalEndOfDayQuotes("MSFT", firstPart);
                 Assert.Equal(dataDays("MSFT"), storedDays(program, "MSFT"));
             }
         }

@@ -111,6 +111,7 @@ namespace SimpleDownloader.Tests
                 Assert.False(symbols[0].HasFundamendatalData);
                 Assert.Equal("", symbols[1].CompanyName);
                 Assert.Null(symbols[1].StartDate);
+                Assert.Equal(new[] { "AAPL", "MSFT" }, manager.GetSymbolsFromDelimitedString("AAPL\r\nMSFT,\r\n").Select(s => s.Name));
 
                 Sector sector;
                 Industry industry;

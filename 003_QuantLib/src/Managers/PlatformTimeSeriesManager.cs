@@ -113,6 +113,7 @@ namespace Managers
             }
             catch ( IOException )
             {
+                timeSeries = null;
             }
             finally
             {

@@ -272,7 +272,7 @@ namespace Managers
                 _sectorIndustryCompanyMappingLookupBySymbol = new Dictionary<string, SectorIndustryCompanyMapping>();
                 foreach (SectorIndustryCompanyMapping sic in GetSectorIndustryCompanyMapping())
                 {
-                    _sectorIndustryCompanyMappingLookupBySymbol.Add(sic.StockSymbol, sic);
+                    _sectorIndustryCompanyMappingLookupBySymbol[sic.StockSymbol] = sic;
                 }
             }
             return _sectorIndustryCompanyMappingLookupBySymbol;
@@ -316,8 +316,8 @@ namespace Managers
             using (StreamReader reader = new StreamReader(fileName))
             {
                 string line = reader.ReadToEnd();
-                string[] lines = line.Split('\n');
-                for (int i = 1; i < lines.Length - 1; i++) //skip header and last empty line
+                string[] lines = line.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 1; i < lines.Length; i++) //skip header
                 {
                     string[] bits = lines[i].Split(new char[] { ',', '\r' });
                     DateTime time = DateTime.Now;
@@ -431,7 +431,7 @@ namespace Managers
         public List<Symbol> GetSymbolsFromDelimitedString(string delimitedString)
         {
             char[] delimiters = new char[] { ',', '\t', '\r', '\n' };
-            string[] split = delimitedString.Split(delimiters);
+            string[] split = delimitedString.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
             List<Symbol> symbols = split.Select(s => new Symbol { Name = s }).ToList();
             ValidateSymbols(symbols);
             return symbols;

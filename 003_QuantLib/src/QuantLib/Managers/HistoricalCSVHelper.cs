@@ -58,7 +58,7 @@ namespace Managers
             ASCIIEncoding encoding = new ASCIIEncoding();
             int newLineByteCount = encoding.GetByteCount(lineEnd);
             byte[] lineBytes = new byte[newLineByteCount];
-            using (FileStream fileStream = File.Open(fileName, FileMode.Open))
+            using (FileStream fileStream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 long fileStreamLength = fileStream.Length / newLineByteCount; //number of possible lines
                 //go forward until the first line (usually skip first line, since it's the header)

@@ -44,7 +44,7 @@ namespace Managers
                 historicalQuotes.EndTime = end;
                 historicalQuotes.Frequency = frequency;
                 historicalQuotes = PlatformTimeSeriesManager.GetTimeSeries(historicalQuotes.StartTime, historicalQuotes.EndTime, historicalQuotes.Frequency, this.Symbol);
-                if (historicalQuotes.DataArray != null)
+                if (historicalQuotes != null && historicalQuotes.DataArray != null)
                 {
                     isQuotePopulated = true;
                 }
@@ -63,7 +63,7 @@ namespace Managers
                 historicalQuotes.EndTime = end;
                 historicalQuotes.Frequency = frequency;
                 historicalQuotes = fstsm.GetTimeSeries(historicalQuotes.StartTime, historicalQuotes.EndTime, historicalQuotes.Frequency, this.Symbol);
-                if (historicalQuotes.DataArray != null)
+                if (historicalQuotes != null && historicalQuotes.DataArray != null)
                 {
                     isQuotePopulated = true;
                 }

@@ -35,6 +35,9 @@ namespace SimpleDownloader.Tests
                 var reloaded = (DownloadStatusData)DownloadStatusDaoFactory.GetDownloadStatusDao();
                 Assert.Equal(1, reloaded.Count);
                 Assert.Equal(status, reloaded.Get("AAPL"));
+                var older = status.Copy();
+                older.LastDayInHistory = new DateTime(2026, 12, 8);
+                Assert.NotEqual(older, reloaded.Get("AAPL"));
                 Assert.Null(reloaded.Get("MSFT"));
             }
         }

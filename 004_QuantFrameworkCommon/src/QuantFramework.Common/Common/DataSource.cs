@@ -159,7 +159,7 @@ namespace QuantFramework.Common
             if (left != null && right != null)
             {
                 TimeSpan span = left.Value.Subtract(right.Value);
-                return span <= new TimeSpan(0, 0, 0);
+                return span.Duration() < new TimeSpan(0, 0, 1);
             }
 
             return false;
@@ -275,7 +275,7 @@ namespace QuantFramework.Common
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return symbol == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(symbol);
         }
     }
 

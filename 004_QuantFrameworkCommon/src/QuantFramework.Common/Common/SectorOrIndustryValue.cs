@@ -14,7 +14,7 @@ namespace QuantFramework.Common
         double? long_Term_Debt_To_Equity = null;
         double? price_To_Book_Value = null;
         double? net_Profit_Margin_Percent_mrq = null;
-        double? price_To_Free_Cash_Flow_mrq = 0;
+        double? price_To_Free_Cash_Flow_mrq = null;
 
 
         public DateTime? PriceTime

@@ -243,7 +243,7 @@ namespace ToyChart
             {
                 foreach (WatchList list in watchlists)
                 {
-                    if (((Portfolio)trvPortfolios.SelectedItem).PortfolioName.Contains(list.WatchListName) && list.SymbolNames.Length > 0)
+                    if (((Portfolio)trvPortfolios.SelectedItem).PortfolioName == list.WatchListName && list.SymbolNames.Length > 0)
                     {
                         _SymbolCollection.Clear();
                         this.dictlistSymbols.Clear();
@@ -348,6 +348,8 @@ namespace ToyChart
 
         private void lvSymbols_DoubleClick(object sender, RoutedEventArgs e)
         {
+            if (lvSymbols.SelectedItem == null)
+                return;
             string symbolname = ((listSymbol)lvSymbols.SelectedItem).SymbolName;
 
             try

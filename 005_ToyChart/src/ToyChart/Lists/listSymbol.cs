@@ -34,8 +34,8 @@ namespace ToyChart
             this.CompanyName = companyname;
             this.StartDate = downloadstatus.FirstDayInHistory.HasValue ? ((DateTime)downloadstatus.FirstDayInHistory).ToShortDateString() : "";
             this.EndDate = downloadstatus.LastDayInHistory == null ? "" : ((DateTime)downloadstatus.LastDayInHistory).ToShortDateString();
-            this.IsFundamendatalDataExist = downloadstatus.LastFundamentalDataDownloadStatus.Equals(QuantFramework.Common.DownloadCompletionStatus.Fail) || downloadstatus.LastFundamentalDataDownloadStatus.Equals(QuantFramework.Common.DownloadCompletionStatus.Missing) ? "No" : "Yes";
-            this.IsHasDividenDataExist = downloadstatus.LastDividendDowloadStatus.Equals(QuantFramework.Common.DownloadCompletionStatus.Fail) || downloadstatus.LastDividendDowloadStatus.Equals(QuantFramework.Common.DownloadCompletionStatus.Missing) ? "No" : "Yes";
+            this.IsFundamendatalDataExist = downloadstatus.LastFundamentalDataDownloadStatus.Equals(QuantFramework.Common.DownloadCompletionStatus.Success) ? "Yes" : "No";
+            this.IsHasDividenDataExist = downloadstatus.LastDividendDowloadStatus.Equals(QuantFramework.Common.DownloadCompletionStatus.Success) ? "Yes" : "No";
             this.Current = downloadstatus.LastSuccessfulHistoryDownloadTime == null ? false : ((DateTime)downloadstatus.LastSuccessfulHistoryDownloadTime).Date.Equals(DateTime.Today.Date);
         }
 

@@ -193,7 +193,7 @@ namespace YahooStandIn
             string file = barsFile(symbol);
             if (file == null)
                 return null;
-            // a field "N/A" in the data is served as it stands, as Yahoo serves a day it has no value for
+            // a field "N/A" in the data (a day without that value) is served as it stands
             Func<string, double> value = v => v == "N/A" ? double.NaN : double.Parse(v, invariant);
             return File.ReadAllLines(file).Skip(1).Where(l => l.Trim().Length > 0).Select(l =>
             {

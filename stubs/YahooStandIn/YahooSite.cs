@@ -255,7 +255,8 @@ namespace YahooStandIn
             StringBuilder csv = new StringBuilder();
             foreach (string symbol in symbols.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                List<DailyBar> bars = barsOf(symbol);
+                // a quote is worked out from the days that have all their values
+                List<DailyBar> bars = barsOf(symbol)?.Where(b => !b.Line.Contains("N/A")).ToList();
                 if (format.Length == 0)
                 {
                     // no format variable: the name alone

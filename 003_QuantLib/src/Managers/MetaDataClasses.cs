@@ -1,36 +1,57 @@
+using System;
 using QuantFramework.Common;
 
 namespace Managers
 {
-    internal class IndexCompanyMapping
+    public class MetaDataClass
     {
-        public string IndexSymbol { get; set; }
+        public string Name { get; set; }
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    public class Industry : MetaDataClass
+    {
+        public Industry():base()
+        {
+        }
+    }
+
+    public class Index : MetaDataClass
+    {
         public string IndexName { get; set; }
-        public string StockSymbol { get; set; }
-
-        public override int GetHashCode()
-        {
-            return this.IndexSymbol.Length;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return this.IndexSymbol == ((IndexCompanyMapping)obj).IndexSymbol;
-        }
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
+        public bool HasHistoricalData { get; set; }
 
         public override string ToString()
         {
-            return string.Format("{0} {1} {2}", this.IndexSymbol, this.IndexName, this.StockSymbol);
+            if (HasHistoricalData)
+            {
+                return string.Format("{0} From {1} to {2}", Name, StartDate, EndDate);
+            }
+            else
+            {
+                return string.Format("{0} No HasHistoricalData.", Name);
+            }
         }
     }
 
-    internal class SectorIndustryCompanyMapping
+    public abstract class Instrument
     {
-        public string StockSymbol { get; set; }
-        public string CompanyName { get; set; }
-        public string Industry { get; set; }
-        public string Sector { get; set; }
-    }
+        public virtual string Description { get; set; }
+        public virtual string Exchange { get; set; }
+        public virtual string Currency { get; set; }
+        public virtual string Symbol { get; set; }
+        protected Instrument()
+        {
+        }
 
-    
+        private string description = string.Empty;
+        private string exchange = string.Empty;
+        private string currency = string.Empty;
+        private string symbol = string.Empty;
+    }
 }

@@ -36,25 +36,25 @@ namespace DataAquisition.DataDownloaders {
 
         protected bool isNeedDownloadSymbol(DownloadStatus downloadStatus, bool isIndex, bool isDownloadDividend,
                                             bool isDownloadQuote) {
-            bool isNeedDownload = needDownloadDividend(downloadStatus, isDownloadDividend);
+            bool isNeedDownloadDividend = needDownloadDividend(downloadStatus, isDownloadDividend);
             if (isIndex) {
-                isNeedDownload = false;
+                isNeedDownloadDividend = false;
                 isDownloadQuote = true;
             }
             
-            bool isNeedDownload1 = needDownloadQuote(downloadStatus, isDownloadQuote);
+            bool isNeedDownloadQuote = needDownloadQuote(downloadStatus, isDownloadQuote);
 
-            return isNeedDownload || isNeedDownload1;
+            return isNeedDownloadDividend || isNeedDownloadQuote;
         }
 
         private static bool needDownloadQuote(DownloadStatus downloadStatus, bool isDownloadQuote) {
-            var isNeedDownload1 = true;
+            var isNeedDownload = true;
             if (isDownloadQuote) {
                 if (downloadStatus.LastDayInHistory.HasValue && downloadStatus.LastDayInHistory.Value.Date == DateTime.Now.Date)
-                    isNeedDownload1 = false;
+                    isNeedDownload = false;
             } else
-                isNeedDownload1 = false;
-            return isNeedDownload1;
+                isNeedDownload = false;
+            return isNeedDownload;
         }
 
         private static bool needDownloadDividend(DownloadStatus downloadStatus, bool isDownloadDividend) {
@@ -148,8 +148,8 @@ namespace DataAquisition.DataDownloaders {
             var durationTimer = new PerfTimer();
             durationTimer.Start();
 
-            var durationTimer1 = new PerfTimer();
-            durationTimer1.Start();
+            var overallDurationTimer = new PerfTimer();
+            overallDurationTimer.Start();
 
             StockDividendData[] stockDividendData = null;
             
@@ -186,7 +186,7 @@ namespace DataAquisition.DataDownloaders {
                 postStockProgressChange(symbolDownloadStatus, percentage, "No stock dividend data", asyncOp, progressReport);
                 symbolDownloadStatus.LastDividendDowloadStatus = DownloadCompletionStatus.NoData;
             }
-            logger.WriteTimeInfo("DividendData", "All", durationTimer1.GetDurationInMilliSeconds(true));
+            logger.WriteTimeInfo("DividendData", "All", overallDurationTimer.GetDurationInMilliSeconds(true));
         }
 
         private void downloadAndPersitBarDatas(DownloadStatus symbolDownloadStatus, string exceptionTemplate, AsyncOperation asyncOp, Action<DataAqusitionProgressChangeEventArgs> progressReport, double percentage) {
@@ -194,8 +194,8 @@ namespace DataAquisition.DataDownloaders {
             var durationTimer = new PerfTimer();
             durationTimer.Start();
 
-            var durationTimer1 = new PerfTimer();
-            durationTimer1.Start();
+            var overallDurationTimer = new PerfTimer();
+            overallDurationTimer.Start();
             
             Bar[] downloadedBarDatas = null;
             
@@ -242,7 +242,7 @@ namespace DataAquisition.DataDownloaders {
                 postStockProgressChange(symbolDownloadStatus, percentage, "No stock bar data", asyncOp, progressReport);
                 symbolDownloadStatus.LastQuoteDownloadStatus = DownloadCompletionStatus.NoData;
             }
-            logger.WriteTimeInfo("BarData", "All", durationTimer1.GetDurationInMilliSeconds(true));
+            logger.WriteTimeInfo("BarData", "All", overallDurationTimer.GetDurationInMilliSeconds(true));
         }
         
         private static void updateFirstLastDayInDividend(DownloadStatus symbolDownloadStatus, StockDividendData[] dividendData)
@@ -331,8 +331,8 @@ namespace DataAquisition.DataDownloaders {
             var durationTimer = new PerfTimer();
             durationTimer.Start();
 
-            var durationTimer1 = new PerfTimer();
-            durationTimer1.Start();
+            var overallDurationTimer = new PerfTimer();
+            overallDurationTimer.Start();
 
             Bar[] downloadedBarDatas = null;
             
@@ -378,7 +378,7 @@ namespace DataAquisition.DataDownloaders {
                 postIndexProgressChange(indexSymbolDownloadStatus, percentage, "Index bar data no data", asyncOp, progressReport);
                 indexSymbolDownloadStatus.LastQuoteDownloadStatus = DownloadCompletionStatus.NoData;
             }
-            logger.WriteTimeInfo("IndexBar", "All", durationTimer1.GetDurationInMilliSeconds(true));
+            logger.WriteTimeInfo("IndexBar", "All", overallDurationTimer.GetDurationInMilliSeconds(true));
         }
 
         protected void checkParameters(bool downloadQuote, bool downloadDividend) {

@@ -93,7 +93,7 @@ namespace DataAquisition.DataDownloaders
 
             Dictionary<string, string> industryNameAndIDs = getIndustryNameAndIDsBySectorName(sectorID);
 
-            return industryNameAndIDs.Keys.ToArray<string>(); ;
+            return industryNameAndIDs.Keys.ToArray<string>();
         }
 
         Dictionary<string, string> keyMapForIndustries;
@@ -877,12 +877,12 @@ namespace DataAquisition.DataDownloaders
                     sectorOrIndustryValue.PriceTime = DateTime.Now;
                     sectorOrIndustryValue.One_Day_Price_Change_Percent = processDoubleField(reader[1].ToString());
                     string marketCapStr = reader[2].ToString();
-                    double? tmp = processDoubleField(marketCapStr.Replace("B", ""));
+                    double? marketCap = processDoubleField(marketCapStr.Replace("B", ""));
                     if(!marketCapStr.Trim().EndsWith("B"))
                     {
-                        tmp = tmp/1000000000;
+                        marketCap = marketCap/1000000000;
                     }
-                    sectorOrIndustryValue.Market_Cap = tmp;
+                    sectorOrIndustryValue.Market_Cap = marketCap;
                     sectorOrIndustryValue.PE_Ratio = processDoubleField(reader[3].ToString());
                     sectorOrIndustryValue.ROE_Percent = processDoubleField(reader[4].ToString());
                     sectorOrIndustryValue.Div_Yield_Percent = processDoubleField(reader[5].ToString());

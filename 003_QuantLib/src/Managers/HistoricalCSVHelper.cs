@@ -17,8 +17,8 @@ namespace Managers
             {
                 throw new InvalidOperationException(string.Format("Can't get start or end date of the historical file {0}, first line: {1}, last line: {2}", fileName,firstLine,lastLine));
             }
-            startDate = (DateTime)start.Value;
-            endDate = (DateTime)end.Value;
+            startDate = start.Value;
+            endDate = end.Value;
         }
 
         public static void GetStartEndDates(string fileName, out DateTime? startDate, out DateTime? endDate)

@@ -85,7 +85,7 @@ namespace QuantFramework.Common
             double? price_To_Book_Value, double? net_Profit_Margin_Percent_mrq, double? price_To_Free_Cash_Flow_mrq)
         {
             this.priceTime = priceTime;
-            this.one_Day_Price_Change_Percent = one_Day_Price_Change_Percent; ;
+            this.one_Day_Price_Change_Percent = one_Day_Price_Change_Percent;
             this.market_Cap = market_Cap;
             this.pE_Ratio = pE_Ratio;
             this.rOE_Percent = rOE_Percent;

@@ -525,7 +525,7 @@ namespace ToyChart
             menuCancel.Height = 0;
             menuRefreshIndexSector.IsEnabled = true;
             progressBar1.Value = 0;
-            progressBar1.Visibility = Visibility.Hidden; ;
+            progressBar1.Visibility = Visibility.Hidden;
         }
 
         public void downloadsymbolssucceed(string message)

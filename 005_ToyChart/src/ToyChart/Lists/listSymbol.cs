@@ -74,8 +74,7 @@ namespace ToyChart
             int hashSymbolName = listsymbol.SymbolName == null ? 0 : listsymbol.SymbolName.GetHashCode();
 
             //Calculate the hash code for the object. 
-            int hashlistSymbolss = hashSymbolName;
-            return hashlistSymbolss;
+            return hashSymbolName;
         }
 
     }
